@@ -51,7 +51,7 @@ public class AutoAimController : MonoBehaviour
 
 		enemyFactions.Add("Zombie");
 
-		string GameModeStr = GlobalManager.Instance.OnlineGame ? (string)PhotonNetwork.room.CustomProperties["GameMode"] : GameManager.gameMode;
+		string GameModeStr = GlobalManager.Instance.OnlineGame ? (string)PhotonNetwork.room.customProperties["GameMode"] : GameManager.gameMode;
 
 		if (GameModeStr == "DM")
 		{

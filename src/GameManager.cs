@@ -232,6 +232,11 @@ public class GameManager : MonoBehaviour
 		WeaponManager weaponManager = myPlayer.shooter.GetComponentInChildren<WeaponManager>();
 		// An empty name lets the WeaponManager fall back to its own default weapon.
 		weaponManager.SetPlayerWeapon(string.Empty);
+
+		GlobalManager.Instance.MyPlayerInstance = myPlayer.shooter;
+		GameEventArgs spawned = new GameEventArgs(eEventType.PLAYER_SPAWNED);
+		spawned.obj1 = myPlayer.shooter;
+		EventsManager.SendEvent(spawned);
 	}
 
 	public void SpawnAiPlayers()

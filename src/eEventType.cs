@@ -1,0 +1,8 @@
+public enum eEventType
+{
+	PLAYER_HIT,
+	PLAYER_DEAD,
+	PLAYER_SPAWNED,
+	GAME_END,
+	STATISTICS_LOADED,
+}

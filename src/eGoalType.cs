@@ -1,0 +1,8 @@
+namespace GalraTix
+{
+	public enum eGoalType
+	{
+		PATROL,
+		ATTACK,
+	}
+}
