@@ -20,13 +20,17 @@ public abstract class EngineTest : IDisposable
 	}
 
 	/// <summary>
-	/// The menu level, then the game level of a mission started offline.
+	/// The menu level, where the player logs in and starts a mission of this type and progress
+	/// offline, then the game level.
 	/// </summary>
-	protected void LoadGame(int mission = 0)
+	protected void LoadGame(MissionsManager.MissionType type = MissionsManager.MissionType.KILL_ENEMIES, int progress = 1)
 	{
 		GameScene.Setup();
 		Engine.LoadLevel(GameScene.MenuLevel);
-		GameScene.PlayMenuChoices("Tester", mission);
+		GameScene.PlayMenuChoices("Tester", 0);
+		MissionsManager missions = GlobalManager.Instance.missions;
+		missions.MissionOne = new MissionsManager.MissionData(10000 + progress, progress, type, 0);
+		missions.StartMission(missions.MissionOne.missionId);
 		Engine.LoadLevel(GameScene.GameLevel);
 		Engine.Frames(5);
 	}
