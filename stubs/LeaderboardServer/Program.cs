@@ -95,7 +95,7 @@ public static class LeaderboardServer
 		}
 		catch (Exception e)
 		{
-			Console.Error.WriteLine("LeaderboardServer: " + e);
+			Console.Error.WriteLine("LeaderboardServer: " + e.Message);
 			try { context.Response.Abort(); } catch (Exception) { }
 		}
 	}
