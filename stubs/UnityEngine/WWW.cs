@@ -35,7 +35,7 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
-			List<KeyValuePair<string, string>> fields = form != null ? new List<KeyValuePair<string, string>>(form.m_fields) : null;
+			List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>(form.m_fields);
 			Task.Run(() => Send(url, fields));
 		}
 
@@ -45,9 +45,7 @@ namespace UnityEngine
 			try
 			{
 				using (HttpClient client = new HttpClient())
-				using (HttpResponseMessage reply = fields != null
-					? await client.PostAsync(url, new FormUrlEncodedContent(fields)).ConfigureAwait(false)
-					: await client.GetAsync(url).ConfigureAwait(false))
+				using (HttpResponseMessage reply = await client.PostAsync(url, new FormUrlEncodedContent(fields)).ConfigureAwait(false))
 				{
 					m_text = await reply.Content.ReadAsStringAsync().ConfigureAwait(false);
 					if (!reply.IsSuccessStatusCode)
