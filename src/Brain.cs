@@ -23,6 +23,11 @@ namespace GalraTix
 			}
 		}
 
+		void OnDestroy()
+		{
+			ClearGoals();
+		}
+
 		public void SetGoal(Goal goal)
 		{
 			ClearGoals();

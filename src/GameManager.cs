@@ -301,7 +301,7 @@ public class GameManager : MonoBehaviour
 	{
 		// In kill-enemies missions no more bots spawn once kills plus living bots already cover
 		// the target, so the total never goes past what the mission needs.
-		if (missionsManager.GetCurrentMissionType() == MissionsManager.MissionType.KILL_ENEMIES)
+		if (missionsManager.GetCurrentMissionType() == MissionsManager.MissionType.KILL_ENEMIES && playerName != myPlayer.name)
 		{
 			// Stop spawning if we killed enough enemies
 			int enemiesToKill = missionsManager.GetCurrentMissionTodo();

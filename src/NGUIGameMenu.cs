@@ -775,7 +775,7 @@ public class NGUIGameMenu : MonoBehaviour
         // Buttons text string
         for (int i = 0; i < NUM_BUTTONS_TO_ENABLE; ++i)
         {
-            menuButtons[i].GetComponentInChildren<UILabel>().text = ScriptLocalization.Get(menuButtons[i].name);
+            menuButtons[i].GetComponentInChildren<UILabel>(true).text = ScriptLocalization.Get(menuButtons[i].name);
         }
     }
 

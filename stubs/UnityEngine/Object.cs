@@ -308,6 +308,12 @@ namespace UnityEngine
 			return gameObject.GetComponentInChildren<T>();
 		}
 
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			T[] all = gameObject.GetComponentsInChildren<T>(includeInactive);
+			return all.Length > 0 ? all[0] : default(T);
+		}
+
 		public T[] GetComponentsInChildren<T>()
 		{
 			return gameObject.GetComponentsInChildren<T>();
