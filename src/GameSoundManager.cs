@@ -5,8 +5,8 @@ public class GameSoundManager : MonoBehaviour
 {
 	public static GameSoundManager Instance;
 	/// <summary>
-	/// The counts are static, so they outlast this component, but the tickets are per instance; a
-	/// ticket dropped with its instance keeps its class count forever.
+	/// The counts are static, so they outlast this component; the tickets are per instance and give
+	/// their counts back when the instance goes.
 	/// </summary>
 	private static Dictionary<int, int> ticketsClassCount = new Dictionary<int, int>();
 
@@ -20,6 +20,8 @@ public class GameSoundManager : MonoBehaviour
 	void OnDestroy()
 	{
 		Instance = null;
+		foreach (SoundTicket ticket in tickets)
+			PopTicket(ticket.soundClass);
 	}
 
 	void Start()

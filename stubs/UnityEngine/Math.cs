@@ -213,7 +213,7 @@ namespace UnityEngine
 		{
 			Vector3 f = from.normalized, t = to.normalized;
 			float d = Vector3.Dot(f, t);
-			if (f.sqrMagnitude == 0f || t.sqrMagnitude == 0f || d > 1f - 1e-6f)
+			if (f.sqrMagnitude == 0f || t.sqrMagnitude == 0f)
 			{
 				return identity;
 			}
