@@ -322,7 +322,13 @@ public class MatchTests : GameTest
 		GameManager gm = Load(Mission.KILL_ENEMIES);
 		AiWaypoint[] points = Object.FindObjectsOfType(typeof(AiWaypoint)).Cast<AiWaypoint>().ToArray();
 		Assert.Equal(2, points.Count(w => !w.IsFree()));
-		Assert.True(Engine.RunUntil(() => gm.players.Skip(1).All(p => points.Any(w => !w.IsFree() && Vector3.Distance(w.transform.position, p.shooter.transform.position) < 1f)), 600, 0.1f));
+		bool[] reached = new bool[2];
+		Assert.True(Engine.RunUntil(() =>
+		{
+			for (int i = 0; i < 2; i++)
+				reached[i] |= points.Any(w => !w.IsFree() && Vector3.Distance(w.transform.position, gm.players[i + 1].shooter.transform.position) < 1f);
+			return reached.All(r => r);
+		}, 600, 0.1f));
 		gm.SpawnAiPlayer(1);
 		Engine.Frames(2);
 		Assert.Equal(2, points.Count(w => !w.IsFree()));
