@@ -18,9 +18,6 @@ namespace GoogleMobileAds.Api
 	{
 		// Host: how many ads were shown by all interstitials since the last Engine.Reset.
 		public static int totalShowCount;
-		// Host: the loads and shows of this interstitial.
-		public int loadCount;
-		public int showCount;
 		private bool m_loaded;
 
 		static InterstitialAd()
@@ -35,7 +32,6 @@ namespace GoogleMobileAds.Api
 		public void LoadAd(AdRequest request)
 		{
 			m_loaded = true;
-			loadCount++;
 		}
 
 		public bool IsLoaded()
@@ -48,7 +44,6 @@ namespace GoogleMobileAds.Api
 			if (!m_loaded)
 				return;
 			m_loaded = false;
-			showCount++;
 			totalShowCount++;
 		}
 

@@ -129,12 +129,7 @@ public static class PhotonNetwork
 	public static string playerName
 	{
 		get { return s_playerName; }
-		set
-		{
-			s_playerName = value;
-			if (player != null)
-				player.name = value;
-		}
+		set { s_playerName = value; }
 	}
 
 	public static PhotonPlayer[] playerList
@@ -224,19 +219,6 @@ public static class PhotonNetwork
 		PhotonPlayer other = new PhotonPlayer(s_nextPlayerId++, name);
 		s_players.Add(other);
 		return other;
-	}
-
-	// Host: that player leaves the room; a leaving master hands over to the lowest ID.
-	public static void RemovePlayer(PhotonPlayer leaving)
-	{
-		if (leaving == player)
-		{
-			LeaveRoom();
-			return;
-		}
-		s_players.Remove(leaving);
-		if (masterClient == leaving)
-			masterClient = s_players.Count > 0 ? s_players[0] : null;
 	}
 }
 

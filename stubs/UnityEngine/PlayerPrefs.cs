@@ -90,11 +90,6 @@ namespace UnityEngine
 			Values.Remove(key);
 		}
 
-		public static void DeleteAll()
-		{
-			Values.Clear();
-		}
-
 		private static T Get<T>(string key, T defaultValue)
 		{
 			object v;
