@@ -178,6 +178,7 @@ public class ProfileTests : EngineTest
 		PlayerPrefs.SetInt("MaskedForcesCash", 1);
 		profile.SaveData();
 		Assert.Equal(1, PlayerPrefs.GetInt("MaskedForcesCash"));
+		Engine.Reset();
 		PlayerProfile next = NewProfile();
 		next.LoadData(true);
 		Assert.Equal(1, next.Cash);
