@@ -171,7 +171,9 @@ public class RoomSingleplayerMenu : MonoBehaviour
 		PlayerProfile profile = GlobalManager.Instance.profile;
 		profile.AddCash(cash);
 		profile.AddXp(xp);
-		missions.EndMission(win);
+		// A lost mission stays the current one, so that Restart on the end panel plays it again.
+		if (win)
+			missions.EndMission(true);
 		GlobalManager.Instance.SaveData();
 		GlobalManager.Instance.OnRoundEnded();
 		NGUIGameMenu.Instance.GameEndSP(win, gameManager.myPlayer.kills, cash, xp);

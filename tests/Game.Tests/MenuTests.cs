@@ -157,19 +157,22 @@ public class MenuTests : GameTest
 	[Fact]
 	public void SinglePlayerEndPanelsRestartTheLevelOrContinueToTheMenu()
 	{
-		Load(Mission.KILL_ENEMIES);
+		GameManager gm = Load(Mission.SURVIVE);
 		NGUIGameMenu menu = Menu;
-		menu.GameEndSP(false, 2, 0, 0);
+		Click("Join");
+		Kill(gm.myPlayer, "Zombie");
 		Engine.Frames(30);
 		Assert.True(Shown(menu.endSpPanelLose));
 		Assert.False(Shown(menu.pausedPanel));
-		Assert.Equal("Kills: 2\nReward: 0 $\n+0 Xp", menu.gameEndedSpLoseLabel.text);
+		Assert.Equal("Kills: 0\nReward: 0 $\n+0 Xp", menu.gameEndedSpLoseLabel.text);
 		EndButton(menu.endSpPanelLose, "RestartButton");
 		Engine.Frame();
 		Assert.Equal(1, Application.loadedLevel);
 		Assert.NotSame(menu, Menu);
-		Assert.NotNull(GlobalManager.Instance.missions.CurrentMission);
+		Assert.Equal(Mission.SURVIVE, GlobalManager.Instance.missions.GetCurrentMissionType());
 		Engine.Frames(5);
+		Click("Join");
+		Assert.NotNull(GameManager.Instance.myPlayer.shooter);
 		Menu.GameEndSP(true, 3, 250, 1000);
 		Engine.Frames(30);
 		Assert.Equal("Kills: 3\nReward: 250 $\n+1000 Xp", Menu.gameEndedSpWinLabel.text);
