@@ -172,7 +172,6 @@ namespace UnityEngine
 			CallAll(behaviours, "LateUpdate");
 			GUI.BeginFrame();
 			CallAll(behaviours, "OnGUI");
-			GUI.EndFrame();
 			foreach (Routine r in s_endOfFrame.ToArray())
 			{
 				s_endOfFrame.Remove(r);

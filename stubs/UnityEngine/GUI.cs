@@ -79,11 +79,6 @@ namespace UnityEngine
 			Drawn.Clear();
 		}
 
-		internal static void EndFrame()
-		{
-			// Drawn stays as it is for the host to read until the next frame's OnGUI pass.
-		}
-
 		private static void Record(string kind, string text, Rect position)
 		{
 			Drawn.Add(new DrawnItem { kind = kind, text = text ?? "", rect = position });
