@@ -42,6 +42,22 @@ public class AIController : MonoBehaviour
 	void Start()
 	{
 		brain.SetGoal(new GoalPatrol(this));
+		EventsManager.Register(OnEvent);
+	}
+
+	void OnDestroy()
+	{
+		EventsManager.UnRegister(OnEvent);
+	}
+
+	// At its own death the bot stops and frees its waypoint.
+	private void OnEvent(EventsManager sender, GameEventArgs _event)
+	{
+		if (_event.nType == eEventType.PLAYER_DEAD && _event.obj1 == gameObject)
+		{
+			brain.ClearGoals();
+			Stay();
+		}
 	}
 
 	void Update()

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Hit points of a player, bot or zombie. hp is the maximum and currentHp what is left; each hit
-/// sends PLAYER_HIT, and the hit that brings currentHp to 0 also sends PLAYER_DEAD.
+/// sends PLAYER_HIT, and the hit that brings currentHp to 0 takes the object out of its faction
+/// and also sends PLAYER_DEAD.
 /// </summary>
 public class PlayerDamage : MonoBehaviour
 {
@@ -13,6 +14,12 @@ public class PlayerDamage : MonoBehaviour
 	void Awake()
 	{
 		currentHp = hp;
+	}
+
+	void Start()
+	{
+		// The local player's body is known once it is spawned, after its Awake.
+		ShowHp();
 	}
 
 	public bool IsDead()
@@ -66,7 +73,12 @@ public class PlayerDamage : MonoBehaviour
 
 		SendDamageEvent(eEventType.PLAYER_HIT, shooterName, shooterId);
 		if (IsDead())
+		{
+			FactionComp faction = GetComponent<FactionComp>();
+			if (faction != null)
+				faction.OnDeath();
 			SendDamageEvent(eEventType.PLAYER_DEAD, shooterName, shooterId);
+		}
 	}
 
 	private void SendDamageEvent(eEventType type, string shooterName, int shooterId)

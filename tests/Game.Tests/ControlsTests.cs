@@ -119,6 +119,7 @@ public class ControlsTests : EngineTest
 		FactionComp botFaction = bot.AddComponent<FactionComp>();
 		botFaction.faction = "Bots";
 		botFaction.usingPool = false;
+		bot.AddComponent<PlayerDamage>();
 		GameObject zombie = new GameObject("Zombie");
 		zombie.AddComponent<FactionComp>().faction = "Zombies";
 		List<GameObject> bots = FactionManager.GetObjectsFromFaction("Bots");
@@ -132,7 +133,7 @@ public class ControlsTests : EngineTest
 		Assert.Equal(new[] { zombie }, zombies);
 		zombie.BroadcastMessage("OnDespawned");
 		Assert.Empty(zombies);
-		bot.SendMessage("OnDeath");
+		bot.GetComponent<PlayerDamage>().TotalDamage(1000f, "Zombie", "Claws", "Body", Vector3.zero);
 		Assert.Empty(bots);
 		zombie.BroadcastMessage("OnSpawned");
 		Object.Destroy(zombie);

@@ -20,11 +20,12 @@ public class DamageTests : GameTest
 	{
 		GameManager gm = Load(MissionsManager.MissionType.KILL_ENEMIES);
 		Click("Join");
+		Engine.Frame();
 		GameObject me = gm.myPlayer.shooter, bot = gm.players[1].shooter;
 		string botName = bot.name;
 		Zone(bot, "Head").SendMessage("ApplyDamage", Hit(1f, "Player"));
 		Assert.Equal(bot.GetComponent<PlayerDamage>().hp - 2f, bot.GetComponent<PlayerDamage>().currentHp);
-		Assert.Equal("", NGUIGameMenu.Instance.hpLabel.text);
+		Assert.Equal("HP 100", NGUIGameMenu.Instance.hpLabel.text);
 		Zone(me, "Head").SendMessage("ApplyDamage", Hit(2f, botName));
 		PlayerDamage damage = me.GetComponent<PlayerDamage>();
 		Assert.Equal(96f, damage.currentHp);

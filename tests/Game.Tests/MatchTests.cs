@@ -361,10 +361,13 @@ public class MatchTests : GameTest
 		Engine.Frames(20);
 		Assert.True(ai.transform.forward.z > 0.9f);
 		Assert.True(Vector3.Distance(ai.transform.position, b.transform.position) < 1f);
-		Assert.True(Engine.RunUntil(() => Vector3.Distance(ai.transform.position, a.transform.position) < 1f, 1000, 0.05f));
-		Assert.True(b.IsFree());
-		ai.GetComponent<Brain>().ClearGoals();
-		Assert.True(a.IsFree());
+		Assert.True(Engine.RunUntil(() => Vector3.Distance(ai.transform.position, b.transform.position) > 2f, 1000, 0.05f));
+		Assert.False(a.IsFree());
+		Vector3 deathPosition = ai.transform.position;
+		ai.gameObject.AddComponent<PlayerDamage>().TotalDamage(1000f, "Player", "Pistol", "Body", Vector3.zero);
+		Engine.Frames(20);
+		Assert.Equal(deathPosition, ai.transform.position);
+		Assert.True(a.IsFree() && b.IsFree());
 	}
 
 	private static AiWaypoint Waypoint(float x)
