@@ -133,6 +133,7 @@ public static class GameScene
 		online.team_2.teamName = "Team B";
 		online.allSpawnPoints = all;
 		online.playerPrefabName = PlayerPrefab.name;
+		online.roomCamera = roomCamera;
 
 		GameManager gameManager = selector.offlineObj.AddComponent<GameManager>();
 		gameManager.myPlayerPrefab = PlayerPrefab;

@@ -13,6 +13,7 @@ public class RoomMultiplayerMenu : MonoBehaviour
 	public TeamInfo team_1 = new TeamInfo();
 	public TeamInfo team_2 = new TeamInfo();
 	public List<Transform> allSpawnPoints = new List<Transform>();
+	public GameObject roomCamera;
 	public string playerPrefabName = "Player";
 	public float respawnDelay = 3f;
 
@@ -94,6 +95,9 @@ public class RoomMultiplayerMenu : MonoBehaviour
 		Transform spawnPoint = GameUtils.GetFreeSpawnPoint(mySpawnPoints);
 		GameObject body = PhotonNetwork.Instantiate(playerPrefabName, spawnPoint.position, spawnPoint.rotation, 0);
 		body.name = PhotonNetwork.player.name;
+		// The body registers under the joined team at its Start; its own camera replaces the room's.
+		body.GetComponent<FactionComp>().faction = myTeam;
+		roomCamera.SetActive(false);
 		joinedBattle = true;
 		isPaused = false;
 		GlobalManager.Instance.MyPlayerInstance = body;

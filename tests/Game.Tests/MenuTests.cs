@@ -108,6 +108,8 @@ public class MenuTests : GameTest
 		Assert.Equal(team, PhotonNetwork.player.customProperties["TeamName"]);
 		Engine.Frames(30);
 		Assert.True(Shown(Menu.hudPanel));
+		Assert.Same(me.GetComponentInChildren<Camera>(), Camera.main);
+		Assert.Contains(me, FactionManager.GetObjectsFromFaction(team));
 		Escape();
 		Assert.Equal("Resume,Options,Leave Room", Buttons());
 		Menu.menuButtons[0].name = "Team B";
