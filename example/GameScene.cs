@@ -47,6 +47,8 @@ public static class GameScene
 		GlobalManager global = GlobalManager.Instance;
 		global.StartCoroutine(global.RequestRegisterData(userName, false, false, false, false));
 		Engine.RunUntil(() => !global.waitingForServer, 60);
+		// The login menu stores the name before the profile is loaded, so LoadData keeps it.
+		PlayerPrefs.SetString("Username", userName);
 		global.LoadData(false);
 		global.missions.LoadMissions();
 		MissionsManager.MissionData[] missions = { global.missions.MissionOne, global.missions.MissionTwo, global.missions.MissionThree };
@@ -211,10 +213,13 @@ public static class GameScene
 
 		// HUD
 		Transform hud = menu.hudPanel.transform;
+		// The views are hidden until the menu picks one.
 		menu.inGameTeamScoreView = Child("TeamScoreView", hud, Vector3.zero);
+		menu.inGameTeamScoreView.SetActive(false);
 		menu.inGameBlueScoreLabel = Label("BlueScore", menu.inGameTeamScoreView.transform);
 		menu.inGameRedScoreLabel = Label("RedScore", menu.inGameTeamScoreView.transform);
 		menu.inGameInfoView = Child("InfoView", hud, Vector3.zero);
+		menu.inGameInfoView.SetActive(false);
 		menu.inGameInfoLabel = Label("InfoLabel", menu.inGameInfoView.transform);
 		menu.statsObj = Child("Stats", hud, Vector3.zero);
 		menu.hpLabel = Label("HpLabel", menu.statsObj.transform);
@@ -248,7 +253,7 @@ public static class GameScene
 
 		Transform options = Child("Options", paused, Vector3.zero).transform;
 		menu.optionsObj = options.gameObject;
-		menu.optionsVolumeSlider = Slider("Volume", options, menu.OnVolumeSliderValueChange);
+		menu.optionsVolumeSlider = Slider("Volume", options, menu.OnVolumeSliderValueChange, AudioListener.volume);
 		menu.optionsSensitivitySlider = Slider("Sensitivity", options, menu.OnSensitivitySliderValueChange);
 		menu.optionsLowQualityButton = Toggle("LowQuality", options, 1, menu.OnQualityToggleChange);
 		menu.optionsMediumQualityButton = Toggle("MediumQuality", options, 1, menu.OnQualityToggleChange);
@@ -422,9 +427,10 @@ public static class GameScene
 		return button;
 	}
 
-	private static UISlider Slider(string name, Transform parent, Action onChange)
+	private static UISlider Slider(string name, Transform parent, Action onChange, float value = 0f)
 	{
 		UISlider slider = Child(name, parent, Vector3.zero).AddComponent<UISlider>();
+		slider.value = value;
 		slider.onChange.Add(onChange);
 		return slider;
 	}

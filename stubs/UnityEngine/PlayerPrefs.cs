@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.PlayerPrefs: int, float and string values kept in memory and saved to a
-// JSON file (env UNITY_PLAYERPREFS, default "playerprefs.txt") that the next run reads.
+// JSON file (env UNITY_PLAYERPREFS, default "playerprefs.txt") by Save and, as the engine does on
+// quitting, when the program ends; the next run reads it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +17,7 @@ namespace UnityEngine
 		static PlayerPrefs()
 		{
 			Engine.AddResetHook(() => { s_values = null; s_path = null; });
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => { if (s_values != null) Save(); };
 		}
 
 		private static Dictionary<string, object> Values

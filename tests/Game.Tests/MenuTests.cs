@@ -255,6 +255,7 @@ public class MenuTests : GameTest
 		Load(Mission.KILL_ENEMIES);
 		NGUIGameMenu menu = Menu;
 		Assert.Equal("Eliminate 3 enemies.\nMission Level: 1", menu.missionInfoLabel.text);
+		Assert.False(menu.inGameInfoView.activeSelf || menu.inGameTeamScoreView.activeSelf);
 		Click("Join");
 		Engine.Frames(30);
 		Assert.True(menu.inGameInfoView.activeSelf);
