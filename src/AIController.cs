@@ -50,13 +50,14 @@ public class AIController : MonoBehaviour
 		EventsManager.UnRegister(OnEvent);
 	}
 
-	// At its own death the bot stops and frees its waypoint.
+	// At its own death the bot stops, keeps its facing and frees its waypoint.
 	private void OnEvent(EventsManager sender, GameEventArgs _event)
 	{
 		if (_event.nType == eEventType.PLAYER_DEAD && _event.obj1 == gameObject)
 		{
 			brain.ClearGoals();
 			Stay();
+			CancelLookAt();
 		}
 	}
 

@@ -65,6 +65,7 @@ public class RoomSingleplayerMenu : MonoBehaviour
 		if (mission.missionType == MissionsManager.MissionType.TEAM_DEATHMATCH)
 		{
 			NGUIGameMenu.Instance.SetInGameState(NGUIGameMenu.EInGameMenuState.TEAM_SCORE_VIEW);
+			NGUIGameMenu.Instance.UpdateInGameTeamScore(gameManager.Team1Score, gameManager.Team2Score);
 			return;
 		}
 		NGUIGameMenu.Instance.SetInGameState(NGUIGameMenu.EInGameMenuState.INFO_VIEW);

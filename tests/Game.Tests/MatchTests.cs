@@ -283,6 +283,7 @@ public class MatchTests : GameTest
 		Click("Join");
 		Engine.Frame();
 		Assert.True(menu.inGameTeamScoreView.activeSelf);
+		Assert.Equal("0 : 0", menu.inGameBlueScoreLabel.text + " : " + menu.inGameRedScoreLabel.text);
 		Kill(gm.players[1], gm.players[4].name);
 		Assert.Equal("1", menu.inGameRedScoreLabel.text);
 		gm.Team1Score = 14;
@@ -344,12 +345,7 @@ public class MatchTests : GameTest
 			a = Waypoint(0f);
 			b = Waypoint(30f);
 			c = Waypoint(-30f);
-			GameObject bot = new GameObject("Bot");
-			bot.transform.position = new Vector3(0, 0, -3);
-			bot.AddComponent<NavMeshAgent>().stoppingDistance = 0.5f;
-			bot.AddComponent<Brain>();
-			ai = bot.AddComponent<AIController>();
-			ai.rotationSpeed = 720f;
+			ai = Bot(new Vector3(0, 0, -3));
 		});
 		c.Occupy();
 		Engine.Frame();
@@ -368,6 +364,27 @@ public class MatchTests : GameTest
 		Engine.Frames(20);
 		Assert.Equal(deathPosition, ai.transform.position);
 		Assert.True(a.IsFree() && b.IsFree());
+
+		// A bot killed while it turns to a shot keeps the facing that it died with.
+		ai = Bot(Vector3.zero);
+		Assert.True(Engine.RunUntil(() => ai.GetComponent<NavMeshAgent>().isStopped, 1000, 0.05f));
+		ai.GetComponent<Brain>().OnEvent(new AIGenericEvent("OnFireRemote") { dataVector = ai.transform.position + new Vector3(0, 0, 100) });
+		Engine.Frames(2);
+		Vector3 deathFacing = ai.transform.forward;
+		ai.gameObject.AddComponent<PlayerDamage>().TotalDamage(1000f, "Player", "Pistol", "Body", Vector3.zero);
+		Engine.Frames(20);
+		Assert.Equal(deathFacing, ai.transform.forward);
+	}
+
+	private static AIController Bot(Vector3 position)
+	{
+		GameObject bot = new GameObject("Bot");
+		bot.transform.position = position;
+		bot.AddComponent<NavMeshAgent>().stoppingDistance = 0.5f;
+		bot.AddComponent<Brain>();
+		AIController ai = bot.AddComponent<AIController>();
+		ai.rotationSpeed = 720f;
+		return ai;
 	}
 
 	private static AiWaypoint Waypoint(float x)
