@@ -46,7 +46,7 @@ public class AutoAimController : MonoBehaviour
 
 
 		// Zombies are always enemies. In "DM" every player is also an enemy; any other mode adds
-		// one team.
+		// the other team (offline the player is always on Team A).
 		enemyFactions.Clear();
 
 		enemyFactions.Add("Zombie");
@@ -59,7 +59,7 @@ public class AutoAimController : MonoBehaviour
 		}
 		else
 		{
-			string localteam = "Team A";
+			string localteam = GlobalManager.Instance.OnlineGame ? (string)PhotonNetwork.player.customProperties["TeamName"] : "Team A";
 			if (localteam == "Team A")
 				enemyFactions.Add("Team B");
 			else

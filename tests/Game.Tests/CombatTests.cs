@@ -92,6 +92,12 @@ public class CombatTests : EngineTest
 		float off = Yaw("DM", "Zombie", inView, a => GlobalManager.AUTO_AIM = false);
 		GlobalManager.AUTO_AIM = true;
 		Assert.Equal(0f, off);
+		PhotonNetwork.CreateRoom("Room");
+		PhotonNetwork.room.customProperties["GameMode"] = "TDM";
+		PhotonNetwork.player.customProperties["TeamName"] = "Team B";
+		Action<AutoAimController> online = a => GlobalManager.Instance.OnlineGame = true;
+		Assert.True(Yaw("DM", "Team A", inView, online) > 0f);
+		Assert.Equal(0f, Yaw("DM", "Team B", inView, online));
 		Assert.True(Yaw("DM", "Zombie", new Vector3(-1, 0, 10), a => Target("Zombie", new Vector3(3, 0, 30))) < 0f);
 	}
 
