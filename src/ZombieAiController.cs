@@ -190,6 +190,7 @@ public class ZombieAiController : Photon.MonoBehaviour {
             // hp.
             stream.SendNext(gameObject.name);
             stream.SendNext(currentAnimation);
+            maxHp = playerDamageComp.currentHp;
             stream.SendNext(maxHp);
         }
         else

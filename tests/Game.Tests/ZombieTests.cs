@@ -129,7 +129,7 @@ public class ZombieTests : EngineTest
 		prefabView.ownerId = 0;
 		ZombieAiController owned = Zombie(new Vector3(5, 0, 7));
 		owned.name = "Elite Zombie";
-		owned.GetComponent<PlayerDamage>().hp = 60f;
+		owned.GetComponent<PlayerDamage>().ChangeHP(60f);
 		Engine.Frame();
 		Send(owned, remote);
 		Engine.Frame();
@@ -138,9 +138,11 @@ public class ZombieTests : EngineTest
 		Assert.Equal(60f, remote.GetComponent<PlayerDamage>().currentHp);
 		Assert.Equal("zombie_elite", remote.GetComponentInChildren<Renderer>().material.name);
 		owned.transform.position = new Vector3(15, 0, 7);
+		owned.GetComponent<PlayerDamage>().TotalDamage(25f, "Hero", "Gun", "Body", Vector3.zero);
 		Send(owned, remote);
 		Engine.Frame();
 		Assert.InRange(remote.transform.position.x, 6.2f, 6.5f);
+		Assert.Equal(35f, remote.GetComponent<PlayerDamage>().currentHp);
 	}
 
 	static void Send(ZombieAiController from, ZombieAiController to)
