@@ -232,8 +232,8 @@ public class MenuTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("DM", "Player///|Bob/3/1/|Cid/2/0/45")]
-	[InlineData("TDM", "In Game///|Bob/3/1/|Waiting///|Player///|Cid///45")]
+	[InlineData("DM", "Player///|Bob/3/1/|Cid/2/0/45|Dan/0/0/")]
+	[InlineData("TDM", "In Game///|Bob/3/1/|Dan/0/0/|Waiting///|Player///|Cid///45")]
 	public void OnlineTableShowsSpectatorsWaitingAndBlankZeroPing(string mode, string rows)
 	{
 		LoadOnline(mode);
@@ -245,6 +245,7 @@ public class MenuTests : GameTest
 		PhotonPlayer cid = PhotonNetwork.AddPlayer("Cid");
 		cid.customProperties["Kills"] = 2;
 		cid.customProperties["Ping"] = 45;
+		PhotonNetwork.AddPlayer("Dan").customProperties["TeamName"] = "Team B";
 		Engine.Frames(70);
 		Assert.Equal(rows, Rows());
 	}
