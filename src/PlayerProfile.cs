@@ -677,9 +677,9 @@ public class PlayerProfile : MonoBehaviour
 
         #region Statistics Packaging
 
-        private int GetWeapHash()
+        private long GetWeapHash()
         {
-            int toReturn = 0;
+            long toReturn = 0;
             int MAX_WEAPON_LEVELS = 6;
 
             for (int i = 0; i < weapons.Length; i++)
@@ -691,8 +691,9 @@ public class PlayerProfile : MonoBehaviour
 
                 // Each upgrade becomes one base-6 digit, with weapon i at place 6^i. Upgrades
                 // above 5 are clamped so one weapon cannot spill into the next digit. Twelve
-                // weapons at level 5 give 6^12 - 1, which is larger than int.MaxValue.
-                toReturn += (int)Mathf.Pow(MAX_WEAPON_LEVELS, i) * toAdd;
+                // weapons at level 5 give 6^12 - 1, which is larger than int.MaxValue, so the
+                // hash is a long.
+                toReturn += (long)Mathf.Pow(MAX_WEAPON_LEVELS, i) * toAdd;
             }
 
             return toReturn;
@@ -701,7 +702,7 @@ public class PlayerProfile : MonoBehaviour
         /// <summary>
         /// Unpacks weapon level hash information and adjusts the weapons accordingly.
         /// </summary>
-        private void UnpackWeapHash(int weapHash)
+        private void UnpackWeapHash(long weapHash)
         {
             int MAX_WEAPON_LEVELS = 6;
 
@@ -711,7 +712,7 @@ public class PlayerProfile : MonoBehaviour
                 // Reads base-6 digits from the lowest place, weapon 0 first. Mathf.Max means a
                 // hash can only raise an upgrade and never lowers local progress. A hash with more
                 // digits than the weapons array runs past its end.
-                int toSet = weapHash % MAX_WEAPON_LEVELS;
+                int toSet = (int)(weapHash % MAX_WEAPON_LEVELS);
                 weapons[i].upgrade = Mathf.Max(weapons[i].upgrade, toSet);
                 weapHash = weapHash / MAX_WEAPON_LEVELS;
                 i++;

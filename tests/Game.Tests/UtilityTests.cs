@@ -52,6 +52,10 @@ public class UtilityTests : EngineTest
 		Assert.True(sounds.GetSoundTicket(901, 2, 0.25f));
 		Assert.True(sounds.GetSoundTicket(901, 2, 0.25f));
 		Engine.Frame(0.25f);
+		Assert.True(sounds.GetSoundTicket(903, 1, 5f));
+		UnityEngine.Object.Destroy(sounds.gameObject);
+		Engine.Frame();
+		Assert.True(new GameObject("GameSoundManager").AddComponent<GameSoundManager>().GetSoundTicket(903, 1, 5f));
 	}
 
 	private static Transform Point(string faction, float x)
