@@ -66,12 +66,13 @@ public class ActivateButton : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Down stays true until a button-up event or the loss of all touches clears it, so repeated
-	/// calls in one hold keep returning true.
+	/// A true result requests a reset, so the same press is not seen as new on later frames.
 	/// </summary>
 	public bool GetDown(){
 		bool tmp = Down;
-		ResetDown = false;
+		if(tmp){
+			ResetDown = true;
+		}
 		return tmp;
 	}
 }

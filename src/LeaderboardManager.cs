@@ -345,7 +345,7 @@ public class LeaderboardManager : MonoBehaviour {
 			if(registerError != string.Empty) {
 				DrawOutline(new Rect(200, 160, 400, 40), registerError, levelText, Color.black, Color.white);
 			}
-			if(errorTimer > 0.0f) {
+			if(errorTimer > 0.0f && Event.current.type == EventType.Repaint) {
 				errorTimer -= Time.deltaTime;
 				if(errorTimer <= 0.0f) {
 					ChangeLeaderboardsState(eLeaderboardsState.REGISTER);
@@ -364,7 +364,7 @@ public class LeaderboardManager : MonoBehaviour {
 			if(submitError != string.Empty) {
 				DrawOutline(new Rect(200, 160, 400, 40), submitError, levelText, Color.black, Color.white);
 			}
-			if(errorTimer > 0.0f) {
+			if(errorTimer > 0.0f && Event.current.type == EventType.Repaint) {
 				errorTimer -= Time.deltaTime;
 				if(errorTimer <= 0.0f) {
 					ChangeLeaderboardsState(eLeaderboardsState.REGISTER);

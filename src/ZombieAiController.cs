@@ -876,7 +876,7 @@ public class ZombieAiController : Photon.MonoBehaviour {
         {
             return transform.position + Vector3.up * customFeetPositionHeightOffset;
         }
-        return transform.position + Vector3.up * customFeetPositionHeightOffset;
+        return transform.position;
     }
 
     private void OnEvent(EventsManager sender, GameEventArgs _event)

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's immediate-mode GUI (GUI, GUIStyle, GUISkin, Font): it draws nothing
-// but records what was drawn each frame, and plays back clicks and typing the host queued.
+// Stand-in for UnityEngine's immediate-mode GUI (GUI, GUIStyle, GUISkin, Font, Event): it draws
+// nothing but records what was drawn each frame, and plays back clicks and typing the host queued.
 using System;
 using System.Collections.Generic;
 
@@ -178,5 +178,17 @@ namespace UnityEngine
 	public enum ScaleMode
 	{
 		StretchToFill, ScaleAndCrop, ScaleToFit
+	}
+
+	public enum EventType
+	{
+		Repaint
+	}
+
+	// The one OnGUI pass of a frame stands for the frame's repaint.
+	public class Event
+	{
+		public static readonly Event current = new Event();
+		public EventType type = EventType.Repaint;
 	}
 }

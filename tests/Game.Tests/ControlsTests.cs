@@ -40,7 +40,7 @@ public class ControlsTests : EngineTest
 		Assert.True(change.GetDown());
 		Assert.False(changeLeft.GetPressed() || changeLeft.GetDown());
 		Engine.Frame();
-		Assert.True(activate.GetPressed() && activate.GetDown());
+		Assert.True(activate.GetPressed() && !activate.GetDown());
 		Assert.False(change.GetDown());
 		Assert.True(change.GetPressed());
 		Assert.True(crouch.GetDown());
