@@ -940,8 +940,9 @@ public class NGUIGameMenu : MonoBehaviour
     {
         List <GameManager.Player> playersList = GameManager.Instance.players;
         
-        // Deathmatch mode, display all players
-        if (gameMode == "DM" || missionsManager.GetCurrentMissionType() == MissionsManager.MissionType.DEATHMATCH)
+        // Deathmatch mode, display all players. A team deathmatch mission, which runs with the
+        // default gameMode "DM", goes to the team branch below.
+        if ((gameMode == "DM" && missionsManager.GetCurrentMissionType() != MissionsManager.MissionType.TEAM_DEATHMATCH) || missionsManager.GetCurrentMissionType() == MissionsManager.MissionType.DEATHMATCH)
         {
             // Enable only used player slots
             for (int i = 0; i < playerListTable.Count; ++i)

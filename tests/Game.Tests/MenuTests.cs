@@ -222,7 +222,6 @@ public class MenuTests : GameTest
 	[Fact]
 	public void OfflineTeamTableListsTeamAThenTeamB()
 	{
-		GameManager.gameMode = "TDM";
 		GameManager gm = Load(Mission.TEAM_DEATHMATCH);
 		string[] names = gm.players.Select(p => p.name).ToArray();
 		Assert.Equal(string.Format("Team A///|{1}/0/0/|{2}/0/0/|Team B///|{3}/0/0/|{4}/0/0/|{5}/0/0/", names), Rows());
