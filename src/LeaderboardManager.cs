@@ -391,6 +391,9 @@ public class LeaderboardManager : MonoBehaviour {
 			if(leaderboardRank > 0) {
 				DrawOutline(showLeaderboardsRankRect, "Rank: " + leaderboardRank, leaderboardText, Color.black, Color.white);
 			}
+			if(leaderboardError != string.Empty) {
+				DrawOutline(showLeaderboardsRankRect, leaderboardError, leaderboardText, Color.black, Color.white);
+			}
 			
 			DrawOutline(showLeaderboardsScrollInfoRank, "Rank", leaderboardText, Color.black, textColor);
 			DrawOutline(showLeaderboardsScrollInfoName, "Name", leaderboardText, Color.black, textColor);

@@ -9,12 +9,13 @@ public class LeaderboardTests : EngineTest
 {
 	readonly IWebProxy proxy = HttpClient.DefaultProxy;
 	readonly HttpListener server;
+	readonly int port;
 
 	public LeaderboardTests()
 	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
 		LeaderboardServer.Reset();
 		server = LeaderboardServer.Start(port);
@@ -90,5 +91,32 @@ public class LeaderboardTests : EngineTest
 		Show(12);
 		Assert.True(WaitFor("Rank: 1"));
 		Assert.True(Drawn("12"));
+	}
+
+	[Fact]
+	public void AFailedFetchShowsItsErrorAfterTheLogin()
+	{
+		server.Stop();
+		HttpListener fetchFails = new HttpListener();
+		fetchFails.Prefixes.Add("http://*:" + port + "/");
+		fetchFails.Start();
+		new Thread(() =>
+		{
+			for (int i = 0; i < 2; i++)
+			{
+				HttpListenerContext context = fetchFails.GetContext();
+				bool fetch = context.Request.Url.AbsolutePath.EndsWith("getleaderboard_ms2.php");
+				context.Response.StatusCode = fetch ? 500 : 200;
+				byte[] body = System.Text.Encoding.UTF8.GetBytes(fetch ? "" : "Correct");
+				context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.Close();
+			}
+		}) { IsBackground = true }.Start();
+		PlayerPrefs.SetString("LeaderboardsUsername", "Alice");
+		PlayerPrefs.SetString("LeaderboardsPassword", "hash");
+		Show(5);
+		Assert.True(WaitFor("500 Internal Server Error"));
+		Assert.True(Drawn("User: Alice") && Drawn("Score: 5"));
+		fetchFails.Stop();
 	}
 }
