@@ -870,7 +870,8 @@ public class NGUIGameMenu : MonoBehaviour
             
             // 2 headers: INGAME (team 1, then team 2) - WAITING
             // N players per list
-            int totalUsedLabels = (playersTeam1.Count + playersTeam2.Count > 0 ? 1 + playersTeam1.Count + playersTeam2.Count : 0) + (playersWaiting.Count > 0 ? 1 + playersWaiting.Count : 0);
+            int playersInGame = playersTeam1.Count + playersTeam2.Count;
+            int totalUsedLabels = (playersInGame > 0 ? 1 + playersInGame : 0) + (playersWaiting.Count > 0 ? 1 + playersWaiting.Count : 0);
             for (int i = 0; i < playerListTable.Count; ++i)
             {
                 playerListTable[i].obj.SetActive(i < totalUsedLabels);
@@ -879,7 +880,7 @@ public class NGUIGameMenu : MonoBehaviour
             int counter = 0;
 
             // Update all players on team 1 and team 2
-            if (playersTeam1.Count + playersTeam2.Count > 0)
+            if (playersInGame > 0)
             {
                 // Header
                 playerListTable[counter].playerNameLabel.text = "In Game";
@@ -889,7 +890,7 @@ public class NGUIGameMenu : MonoBehaviour
                 ++counter;
                 
                 // Players
-                for (int i = 0; i < playersTeam1.Count + playersTeam2.Count; ++i)
+                for (int i = 0; i < playersInGame; ++i)
                 {
                     PhotonPlayer teamPlayer = i < playersTeam1.Count ? playersTeam1[i] : playersTeam2[i - playersTeam1.Count];
 
