@@ -64,7 +64,7 @@ public class GameplayLevelConfig
 	public string GetParam(string key)
 	{
 		if (configParams.ContainsKey(key))
-			return configParams[key] as string;
+			return configParams[key];
 		return string.Empty;
 	}
 	/// <summary>

@@ -129,12 +129,12 @@ public class LeaderboardManager : MonoBehaviour {
 		passwordHash = string.Empty;
 		
 		if(PlayerPrefs.HasKey("LeaderboardsUsername")) {
-			username = System.Convert.ToString(PlayerPrefs.GetString("LeaderboardsUsername"));
+			username = PlayerPrefs.GetString("LeaderboardsUsername");
 		}
 		
 		if(username.Length > 0) {
 			if(PlayerPrefs.HasKey("LeaderboardsPassword")) {
-				passwordHash = System.Convert.ToString(PlayerPrefs.GetString("LeaderboardsPassword"));
+				passwordHash = PlayerPrefs.GetString("LeaderboardsPassword");
 				ChangeLeaderboardsState(eLeaderboardsState.LOGIN_LOADING);
 			} else {
 				ChangeLeaderboardsState(eLeaderboardsState.REGISTER);

@@ -539,7 +539,7 @@ public class PlayerProfile : MonoBehaviour
             if (Xp < 0)
             {
                 Xp = PlayerPrefs.GetInt("MaskedForcesPlayerXp", 0);
-                Level = GetLevel(); ;
+                Level = GetLevel();
             }
             return Xp;
         }

@@ -611,7 +611,7 @@ public class ZombieAiController : Photon.MonoBehaviour {
         m_navMeshAgentComp.Resume();
         // Speed: crawling uses maxSpeed*crawlingPerc (8*0.3=2.4), running uses maxSpeed (8),
         // walking uses maxSpeed*walkPerc (8*0.5=4).
-        m_navMeshAgentComp.speed = crawling ? maxSpeed * (float)crawlingPerc : isRunning ? maxSpeed : maxSpeed * (float)walkPerc;
+        m_navMeshAgentComp.speed = crawling ? maxSpeed * crawlingPerc : isRunning ? maxSpeed : maxSpeed * walkPerc;
         m_navMeshAgentComp.angularSpeed = isRunning ? 400f : 200f;
     }
 
@@ -636,7 +636,7 @@ public class ZombieAiController : Photon.MonoBehaviour {
 
         m_navMeshAgentComp.SetDestination(pos);
         m_navMeshAgentComp.Resume();
-        m_navMeshAgentComp.speed = crawling ? maxSpeed * (float)crawlingPerc : isRunning ? maxSpeed : maxSpeed * (float)walkPerc;
+        m_navMeshAgentComp.speed = crawling ? maxSpeed * crawlingPerc : isRunning ? maxSpeed : maxSpeed * walkPerc;
         m_navMeshAgentComp.angularSpeed = isRunning ? 400f : 200f;
     }
 
@@ -654,7 +654,7 @@ public class ZombieAiController : Photon.MonoBehaviour {
 
         m_navMeshAgentComp.SetDestination(pos);
         m_navMeshAgentComp.Resume();
-        m_navMeshAgentComp.speed = crawling ? maxSpeed * (float)crawlingPerc : isRunning ? maxSpeed : maxSpeed * (float)walkPerc;
+        m_navMeshAgentComp.speed = crawling ? maxSpeed * crawlingPerc : isRunning ? maxSpeed : maxSpeed * walkPerc;
         m_navMeshAgentComp.angularSpeed = isRunning ? 400f : 200f;
     }
 
@@ -717,7 +717,7 @@ public class ZombieAiController : Photon.MonoBehaviour {
 
     public void AttackTarget()
     {
-        if ((bool)m_attackTarget)
+        if (m_attackTarget)
         {
 			animationState = "attack";
             m_attacking = true;
