@@ -63,12 +63,12 @@ public class PlayerTargetManager : MonoBehaviour
             case eEventType.PLAYER_HIT:
                 if (GlobalManager.Instance.OnlineGame)
                 {
-                    int viewId = _event.nParam1;
+                    int shooterId = _event.nParam1;
                     GameObject victim = _event.obj1;
 
                     // Online, the hit only counts when the event's id equals the local player's
                     // id. The victim must also have PlayerDamage.
-                    if (PhotonNetwork.player.ID == viewId && victim.GetComponent<PlayerDamage>())
+                    if (PhotonNetwork.player.ID == shooterId && victim.GetComponent<PlayerDamage>())
                     {
                         // Victims that show an enabled name tag already display their own info, so
                         // they are not tracked here.
@@ -86,11 +86,11 @@ public class PlayerTargetManager : MonoBehaviour
                 }
                 else
                 {
-                    string victimName = _event.strParam2;
+                    string shooterName = _event.strParam2;
                     GameObject victim = _event.obj1;
 
                     // Offline, the attacker is matched by the name of this GameObject.
-                    if (victimName == gameObject.name && victim.GetComponent<PlayerDamage>())
+                    if (shooterName == gameObject.name && victim.GetComponent<PlayerDamage>())
                     {
                         if (victim.GetComponent<DrawPlayerName>() == null ||
                             (victim.GetComponent<DrawPlayerName>() != null && !victim.GetComponent<DrawPlayerName>().enabled))
@@ -136,12 +136,12 @@ public class PlayerTargetManager : MonoBehaviour
                 height = targetZombieComp.height;
 
             // draws the enemy's target health line above his head
-            Vector3 vector = Camera.main.WorldToScreenPoint(target.position + new Vector3(0, height, 0));
+            Vector3 screenPos = Camera.main.WorldToScreenPoint(target.position + new Vector3(0, height, 0));
             // The lift grows with camera depth, at three times the depth, and is capped at 30
             // pixels.
-            if (vector.z * 3f < 30)
+            if (screenPos.z * 3f < 30)
             {
-                highThing = vector.z * 3f;
+                highThing = screenPos.z * 3f;
             }
             else
             {
@@ -149,14 +149,14 @@ public class PlayerTargetManager : MonoBehaviour
             }
 
             // A negative z means the target is behind the camera, so nothing is drawn.
-            if (vector.z > 0)
+            if (screenPos.z > 0)
             {
                 float hp = targetDmg.currentHp;
 
                 if (target != gameObject.transform)
                 {
                     // displays the victim's name
-                    GUI.Label(new Rect(vector.x - Screen.width * 0.05f, Screen.height - vector.y - 5f - highThing, Screen.width * 0.1f, Screen.height * 0.02f), target.name, hpStyle);
+                    GUI.Label(new Rect(screenPos.x - Screen.width * 0.05f, Screen.height - screenPos.y - 5f - highThing, Screen.width * 0.1f, Screen.height * 0.02f), target.name, hpStyle);
                 }
 
                 // The colour bands use fixed thresholds of 60 and 30 hp, whatever the target's
@@ -171,8 +171,8 @@ public class PlayerTargetManager : MonoBehaviour
                 // The box width follows the maximum hp and the texture width follows the current
                 // hp, both centred on the same left edge. For example, 100 hp on a 1000 px wide
                 // screen gives 100 px.
-                GUI.Box(new Rect(vector.x - targetDmg.hp * Screen.width * 0.001f / 2.0f, Screen.height - vector.y + Screen.height * 0.025f - highThing, targetDmg.hp * Screen.width * 0.001f, Screen.height * 0.006f), string.Empty);
-                GUI.DrawTexture(new Rect(vector.x - targetDmg.hp * Screen.width * 0.001f / 2.0f, Screen.height - vector.y + Screen.height * 0.025f - highThing, hp * Screen.width * 0.001f, Screen.height * 0.006f), hpLine, ScaleMode.StretchToFill);
+                GUI.Box(new Rect(screenPos.x - targetDmg.hp * Screen.width * 0.001f / 2.0f, Screen.height - screenPos.y + Screen.height * 0.025f - highThing, targetDmg.hp * Screen.width * 0.001f, Screen.height * 0.006f), string.Empty);
+                GUI.DrawTexture(new Rect(screenPos.x - targetDmg.hp * Screen.width * 0.001f / 2.0f, Screen.height - screenPos.y + Screen.height * 0.025f - highThing, hp * Screen.width * 0.001f, Screen.height * 0.006f), hpLine, ScaleMode.StretchToFill);
             }
         }
     }

@@ -71,7 +71,7 @@ public class ZombieAiController : Photon.MonoBehaviour {
     /// normal smoothing.
     /// </summary>
     int serializeUpdateOrder = 0;
-    float maxHp = 100f;
+    float syncedHp = 100f;
 
     [System.NonSerialized]
     public bool isDead = false;
@@ -138,16 +138,14 @@ public class ZombieAiController : Photon.MonoBehaviour {
         animationComp = GetComponent<Animation>();
         isDead = false;
 
-        // maxHp holds the synced health value, not a fixed maximum; it is sent and received every
-        // serialize.
-        maxHp = playerDamageComp.hp;
+        syncedHp = playerDamageComp.hp;
     }
 
     void Start()
     {
         EventsManager.Register(OnEvent);
         Stay();
-        maxHp = playerDamageComp.hp;
+        syncedHp = playerDamageComp.hp;
         PlayerName = gameObject.name;
 
         RefreshMaterial();
@@ -190,8 +188,8 @@ public class ZombieAiController : Photon.MonoBehaviour {
             // hp.
             stream.SendNext(gameObject.name);
             stream.SendNext(currentAnimation);
-            maxHp = playerDamageComp.currentHp;
-            stream.SendNext(maxHp);
+            syncedHp = playerDamageComp.currentHp;
+            stream.SendNext(syncedHp);
         }
         else
         {
@@ -210,10 +208,10 @@ public class ZombieAiController : Photon.MonoBehaviour {
                 PlayAnimation(anim);
             }
 
-            maxHp = (float)stream.ReceiveNext();
-            if(playerDamageComp.hp != maxHp)
+            syncedHp = (float)stream.ReceiveNext();
+            if(playerDamageComp.hp != syncedHp)
             {
-                playerDamageComp.ChangeHP(maxHp);
+                playerDamageComp.ChangeHP(syncedHp);
             }
 
             if (serializeUpdateOrder == 0)

@@ -203,8 +203,8 @@ public class ZombieSpawner : MonoBehaviour
 	}
 	void SpawnZombie()
 	{
-		bool spawnPointNotFound;
-		int spawnPointIdx = GetBestSpawnPointIdx(out spawnPointNotFound);
+		bool foundGoodSpawnPoint;
+		int spawnPointIdx = GetBestSpawnPointIdx(out foundGoodSpawnPoint);
 		GameObject selectedSpawnPoint = spawnPoints[spawnPointIdx];
 		SpawnObject so = null;
 		if (currentWave >= 0 && currentWave < zombieWaves.Count)
@@ -467,9 +467,9 @@ public class ZombieSpawner : MonoBehaviour
 	}
 	void TeleportZombie(GameObject zombie)
 	{		
-		bool spawnPointNotFound;
-		int spawnPointIdx = GetBestSpawnPointIdx(out spawnPointNotFound);
-		if (spawnPointNotFound)
+		bool foundGoodSpawnPoint;
+		int spawnPointIdx = GetBestSpawnPointIdx(out foundGoodSpawnPoint);
+		if (foundGoodSpawnPoint)
 		{
 			GameObject selectedSpawnPoint = spawnPoints[spawnPointIdx];
 			zombie.transform.position = selectedSpawnPoint.transform.position;
