@@ -1448,20 +1448,18 @@ public class NGUIGameMenu : MonoBehaviour
     // Sets Wave label text
     public void SetWaveLabelText(string text)
     {
-        UILabel waveTextLabel = waveLabel;
-
         // Prevent changes if label text remain unchanged
-        if (waveTextLabel.text == text)
+        if (waveLabel.text == text)
             return;
 
-        NGUITools.SetActive(waveTextLabel.gameObject, text.Length > 0);
+        NGUITools.SetActive(waveLabel.gameObject, text.Length > 0);
         if (text.Length > 0)
         {
-            waveTextLabel.text = text;
+            waveLabel.text = text;
         }
         else
         {
-            waveTextLabel.text = string.Empty;
+            waveLabel.text = string.Empty;
         }
     }
 }
